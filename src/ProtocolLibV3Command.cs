@@ -604,11 +604,11 @@ namespace ScanBoardAccessor
                     {
                         // With no name given, the log goes to CommandThree.txt in the command
                         // folder; a given name is joined to that folder with no further checks.
-                        filename = CommandFile + "\\CommandThree.txt";
+                        filename = Path.Combine(CommandFile, "CommandThree.txt");
                     }
                     else
                     {
-                        filename = CommandFile + "\\" + filename;
+                        filename = Path.Combine(CommandFile, filename);
                     }
                     if (!Directory.Exists(CommandFile))
                     {
