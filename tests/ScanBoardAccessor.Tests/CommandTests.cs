@@ -115,6 +115,52 @@ namespace ScanBoardAccessor.Tests
         }
 
         [Fact]
+        public void InNcpMode_TheModesImageQualityAndHighBitDepthTablesJoinTheBatch()
+        {
+            ConstFunctionList.Instance.IsSupportHighBitDepth = true;
+            card.Modes = new List<string> { "Other", "Mode1" };
+            card.SelectChipModelIndex = 1;
+            card.ChipList.Insert(0, chip);
+            card.ChipListImageQuality = new List<string>
+            {
+                "{\"ModeName\": \"Other\", \"ImageQualityConfig\": {\"IsO22bit\": false}}",
+                "{\"ModeName\": \"Mode1\", \"ImageQualityConfig\": {\"IsO22bit\": true}}"
+            };
+
+            command.SendScanBord(true);
+
+            List<ThirdGenProtocolLib.PackageRequestV3> batch = ((ProtocolLibV3Command)command).binPackAge;
+            Assert.Equal(3, batch.Count(p => p.ScanboardAddr == 0x33500000 || p.ScanboardAddr == 0x33500400 || p.ScanboardAddr == 0x33500800));
+            Assert.Equal(512, batch.Single(p => p.ScanboardAddr == 0x2A000000).DataThree.Length);
+            Assert.Equal(101, batch.Single(p => p.ScanboardAddr == 0x010000A7).DataThree[0]);
+
+            card.SelectChipModelIndex = 0;
+            command.SendScanBord(true);
+            Assert.Equal(100, ((ProtocolLibV3Command)command).binPackAge.Single(p => p.ScanboardAddr == 0x010000A7).DataThree[0]);
+        }
+
+        [Fact]
+        public void NcpSpaceFanAndOverDrive_AreWrittenToTheirRegisters()
+        {
+            card.NcpSpace = Enumerable.Range(0, 0x400).Select(i => (byte)i).ToArray();
+            card.MutiModeBrightnessOverDive = new MutiModeBrightnessOverDive() { BrightnessOverDiveList = new List<ModeBrightnessOverDive> { new ModeBrightnessOverDive() } };
+            card.MutiModeBrightnessOverDive.BrightnessOverDiveList[0].BrightnessOverDive = new BrightnessOverDive() { IsBrightnessOverDive = true, BrightnessCur = 300 };
+            card.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.StopFan = 35.25f;
+
+            command.SendScanBord();
+
+            Assert.Equal(card.NcpSpace[0x200..0x3FD], cardLink.Read(0x06000200, 0x1FD));
+            Assert.Equal(new byte[] { 0x2C, 0x01, 0xFF }, cardLink.Read(0x060003FD, 3));
+            Assert.Equal(new byte[] { 35, 25 }, cardLink.Read(0x0200049F, 2));
+
+            card.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.IsGalnoTix = true;
+            card.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.SwitchState = 2;
+            card.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.StartFan = 20;
+            command.SendScanBord();
+            Assert.Equal(new byte[] { 8, 40, 70 }, new[] { At(0x0200018F), At(0x0200019E), At(0x0200019F) });
+        }
+
+        [Fact]
         public void TemperatureCalibration_IsSentWithTheEnableBytes()
         {
             card.TempCalibrationInfo = new TempCalibrationInfo() { IsSwitchEnable = true, ThermaCalEn = 0x01, ThermaCalBlendPara = 9, Data = Zip(new byte[] { 1, 2, 3 }) };
