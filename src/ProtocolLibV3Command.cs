@@ -255,9 +255,8 @@ namespace ScanBoardAccessor
             }
             #endregion
             #region 温度校正
-            // The thermal enable byte is read before the null check below, so a null
-            // TempCalibrationInfo throws here.
-            var tempPip = card.TempCalibrationInfo.ThermaCalEn;
+            // A card without TempCalibrationInfo starts from an enable byte of 0.
+            var tempPip = card.TempCalibrationInfo?.ThermaCalEn ?? (byte)0;
 
             if (card?.ConstData?.CabinetConstructionInfo?.PropertySet?.FourthCorrectParameter?.LowGrayCorrectEn == true)
             {
@@ -307,11 +306,10 @@ namespace ScanBoardAccessor
                         time = 1000;
                     }
 
-                    // Results above 100000 are set to 10000, so the cap is lower than the trigger
-                    // point.
+                    // The upper bound is 100000 ms.
                     if (time > 100000)
                     {
-                        time = 10000;
+                        time = 100000;
                     }
 
                     SendPackage(GetPackage(new byte[1] { 0 }, 0x010000A8, time, 3000), isPublicD, listEquip, isBroad);
@@ -499,7 +497,7 @@ namespace ScanBoardAccessor
                 {
                     // Serial sends go out one by one and stop at the first non-zero result; that
                     // result is returned unless the later connection check fails.
-                    result = dataAccessor.SendData(item, true);
+                    result = dataAccessor.SendData(item, isPublicD, listEquip, isBroad);
 
                     if (result != 0)
                     {
@@ -727,7 +725,7 @@ namespace ScanBoardAccessor
 
                 foreach (var item in binPackAge)
                 {
-                    result = dataAccessor.SendData(item, true);
+                    result = dataAccessor.SendData(item, isPublicD, listEquip, isBroad);
 
                     if (result != 0)
                     {
@@ -763,9 +761,8 @@ namespace ScanBoardAccessor
             else
             {
                 chip.InitParam(ChipCommon.Enums.TransferState.Freq);
-                // SetMutiModeData clears binPackAge and sends its own batch, setting isSaveFile to
-                // false, so the bin built below is that call's leftover queue and goes out again.
-                this.SetMutiModeData();
+                // SetMutiModeData builds, logs and sends its own batch, so its result is returned.
+                return this.SetMutiModeData(false, isPublicD, listEquip, isBroad);
             }
             SaveCommand("Freq_Three.txt");
             PackageResult result = PackageResult.General;
@@ -787,7 +784,7 @@ namespace ScanBoardAccessor
 
                 foreach (var item in binPackAge)
                 {
-                    result = dataAccessor.SendData(item, true);
+                    result = dataAccessor.SendData(item, isPublicD, listEquip, isBroad);
                     if (result != 0)
                     {
                         isSaveFile = false;
@@ -927,9 +924,9 @@ namespace ScanBoardAccessor
                         // with that flag bit.
                         gammaData[0] = (byte)(gammaValue * 10);
 
-                        // The 0.05 check reads the hundredths digit: 2.26 gives a fraction of 0.6
+                        // The 0.5 check reads the hundredths digit: 2.26 gives a fraction of 0.6
                         // and sets the flag; 2.24 gives 0.4 and does not.
-                        if ((gammaValue * 10 - (byte)(gammaValue * 10)) >= 0.05)
+                        if ((gammaValue * 10 - (byte)(gammaValue * 10)) >= 0.5)
                         {
                             gammaData[0] |= 0x40;
                         }
@@ -1070,7 +1067,7 @@ namespace ScanBoardAccessor
                 var gammaData = new byte[1];
                 gammaData[0] = (byte)(gammaValue * 10);
 
-                if ((gammaValue * 10 - (byte)(gammaValue * 10)) >= 0.05)
+                if ((gammaValue * 10 - (byte)(gammaValue * 10)) >= 0.5)
                 {
                     gammaData[0] |= 0x40;
                 }
@@ -1488,7 +1485,7 @@ namespace ScanBoardAccessor
 
                     foreach (var item in binPackAge)
                     {
-                        result = dataAccessor.SendData(item, true);
+                        result = dataAccessor.SendData(item, isPublicD, listEquip, isBroad);
 
                         if (result != 0)
                         {
@@ -1738,7 +1735,7 @@ namespace ScanBoardAccessor
             {
                 time = 2000;
             }
-            return SendPackage(GetPackage(data, 0x01000011, 1000, time, 1000), true, clientTimeout: 15000);
+            return SendPackage(GetPackage(data, 0x01000011, 1000, time, 1000), isPublicD, listEquip, isBroad, 15000);
         }
 
         public PackageResult SendCustomGamma(int[] gammaValue)

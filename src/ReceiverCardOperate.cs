@@ -126,11 +126,11 @@ namespace ScanBoardAccessor
             {
                 //小数部分是否大于等于0.05来确定0x40位
                 float temp = scan.VarData.DisplayParam.Gamma.RGammaInfo.Value;
-                // Gamma is sent in tenths, and bit 0x40 is set when a remainder of at least 0.05
+                // Gamma is sent in tenths, and bit 0x40 is set when a remainder of at least half a
                 // tenth is left over. Worked: 2.25 gives 22.5, so 22 = 0x16, and the 0.5 remainder
                 // sets 0x40, giving 0x56.
                 needwr[0] = (byte)(temp * 10);
-                if ((temp * 10 - (byte)(temp * 10)) >= 0.05)
+                if ((temp * 10 - (byte)(temp * 10)) >= 0.5)
                 {
                     needwr[0] = (byte)(needwr[0] | 0x40);
                 }
@@ -312,7 +312,7 @@ namespace ScanBoardAccessor
                         // after the byte holding ScanType-1. Worked: ScanType 4 gives 0x10, 0x32,
                         // and the rest stay 0.
                         bTemp[j] = (byte)(((byte)value & 0x0F) + (((byte)(value + 1) & 0x0F) << 4));
-                        if (value + 1 >= (int)scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType)
+                        if (value + 2 >= (int)scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType)
                         {
                             break;
                         }
@@ -702,7 +702,7 @@ namespace ScanBoardAccessor
             needwr[458] = scan.Scanboard02Info.FistLineGclkAdjustPara;
 
             //支持光点异常快速检测
-            needwr[469] = (byte)(scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.LowLatencyEn ? 0x55 : 0);
+            needwr[469] = (byte)(scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet?.LowLatencyEn == true ? 0x55 : 0);
 
             // Every key read here must exist in the script's getXBitData result and parse as a
             // byte, or this method throws.

@@ -256,6 +256,7 @@ namespace ScanBoardAccessor
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
@@ -384,8 +385,7 @@ namespace ScanBoardAccessor
             {
                 // The table is sized by the logical group count while the offsets come from
                 // physical-group totals; a data group index at or beyond the logical count makes
-                // ResetGroupPointTable throw, and the catch drops the rest of that module's points
-                // silently.
+                // ResetGroupPointTable throw, and the exception is passed on to the caller.
                 for (int i = 0; i < logicalTotalDataGroupNum; i++)
                 {
                     List<List<int[]>> lists = new List<List<int[]>>();
@@ -444,6 +444,7 @@ namespace ScanBoardAccessor
             }
             catch (Exception ex)
             {
+                throw;
             }
 
             return pointTable;

@@ -19,6 +19,12 @@ namespace Nova.SILayer.HardwareWrapper
 
         public List<PackageRequestV3> Received { get; } = new List<PackageRequestV3>();
 
+        /// <summary>
+        /// Where each package in Received was sent: the device flag, the equipment list and the
+        /// broadcast flag it came with.
+        /// </summary>
+        public List<(bool IsPublicDevice, List<AbstractEquipment> Equipment, bool IsBroadcast)> Targets { get; } = new List<(bool IsPublicDevice, List<AbstractEquipment> Equipment, bool IsBroadcast)>();
+
         public PackageResult SendData(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000, bool isReadBack = false)
         {
             if (!Connected)
@@ -32,6 +38,7 @@ namespace Nova.SILayer.HardwareWrapper
                 memory[request.ScanboardAddr + (uint)i] = request.DataThree[i];
             }
             Received.Add(request);
+            Targets.Add((isPublicDevice, listEquipment, isBroadcast));
             return PackageResult.Success;
         }
 
@@ -54,7 +61,7 @@ namespace Nova.SILayer.HardwareWrapper
                     Timeout = BitConverter.ToInt32(page, offset + 12),
                     AfterTimeout = BitConverter.ToInt32(page, offset + 16),
                     DataThree = page[(offset + 20)..(offset + 20 + length)]
-                });
+                }, isPublicDevice, listEquipment, isBroadcast);
                 offset += 20 + length;
             }
             return PackageResult.Success;

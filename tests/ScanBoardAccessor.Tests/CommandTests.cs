@@ -99,6 +99,11 @@ namespace ScanBoardAccessor.Tests
             Assert.Equal(((ProtocolLibV3Command)command).binPackAge.Select(p => p.ScanboardAddr), Addresses());
             Assert.Equal(0x7F, At(0x02000001));
 
+            List<AbstractEquipment> chosen = new List<AbstractEquipment> { new ControllerEquipment() { Id = 3 } };
+            cardLink.Targets.Clear();
+            Assert.Equal(PackageResult.Success, command.SendScanBord(false, false, chosen));
+            Assert.All(cardLink.Targets, t => Assert.Same(chosen, t.Equipment));
+
             cardLink.Connected = false;
             cardLink.Received.Clear();
             Assert.Equal(PackageResult.ComDisConnected, command.SendScanBord());
@@ -172,6 +177,10 @@ namespace ScanBoardAccessor.Tests
             Assert.Equal(9, At(0x020001FA));
             Assert.Equal(0x03, At(0x020001F9));
             Assert.Equal(5, At(0x0200049E));
+
+            card.TempCalibrationInfo = null;
+            Assert.Equal(PackageResult.Success, command.SendScanBord());
+            Assert.Equal(0x02, At(0x020001F9));
         }
 
         [Fact]
@@ -265,7 +274,7 @@ namespace ScanBoardAccessor.Tests
             Assert.Equal(PackageResult.Success, command.SendFrequencyData());
 
             Assert.Equal(new[] { TransferState.Freq }, chip.InitStates);
-            Assert.Equal(2, Addresses().Count(a => a == 0x02000000));
+            Assert.Equal(1, Addresses().Count(a => a == 0x02000000));
         }
 
         [Fact]
@@ -301,6 +310,9 @@ namespace ScanBoardAccessor.Tests
             Assert.Equal(15000, cardLink.Received.Last().Timeout);
             command.SolidParam(data: new byte[] { 6 });
             Assert.Equal((0x01000011u, 2000, 6), (cardLink.Received.Last().ScanboardAddr, cardLink.Received.Last().Timeout, At(0x01000011)));
+            List<AbstractEquipment> chosen = new List<AbstractEquipment> { new ControllerEquipment() { Id = 3 } };
+            command.SolidParam(false, chosen, true);
+            Assert.Equal((false, chosen, true), cardLink.Targets.Last());
         }
 
         [Fact]

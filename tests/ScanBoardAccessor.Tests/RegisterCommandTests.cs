@@ -23,6 +23,8 @@ namespace ScanBoardAccessor.Tests
             Assert.Equal(new byte[] { 0, 0, 0xE8, 0x03 }, new[] { table[0], table[1], table[510], table[511] });
             Assert.Equal(Math.Round(1000 * Math.Pow(128 / 255.0, 2.25)), BitConverter.ToUInt16(table, 256));
             Assert.Equal(0x56, At(0x02000000));
+            command.SendGamma(2.22, true);
+            Assert.Equal(0x16, At(0x02000000));
             Assert.Same(card.VarData.DisplayParam.Gamma.RGammaInfo, card.VarData.DisplayParam.Gamma.BGammaInfo);
             Assert.Equal(256, card.VarData.DisplayParam.Gamma.RGammaInfo.GammaTable.Length);
         }
