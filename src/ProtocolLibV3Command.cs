@@ -1,5 +1,4 @@
 using Nova.DMLayer.Object;
-using Nova.DMLayer.Object.ChipManager;
 using Nova.DMLayer.Object.DisplayParam;
 using Nova.DMLayer.Object.ScanBoard;
 using Nova.SampleFrameWork.Common;
@@ -19,13 +18,11 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Threading;
 using ChipCommon.Interfaces;
 using ControllerLib;
 using ThirdGenProtocolLib;
 using Nova.DMLayer.Common;
-using Nova.DMLayer.Object.ModuleFlash;
 
 namespace ScanBoardAccessor
 {

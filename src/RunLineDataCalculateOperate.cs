@@ -5,7 +5,6 @@ using Nova.SampleFrameWork.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Sockets;
 
 namespace ScanBoardAccessor
 {

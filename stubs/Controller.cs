@@ -2,7 +2,6 @@
 // keep what was posted and call no address.
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using SI.ControllerMode.Equipment;
 
 namespace SI.ControllerNetworkLayer
 {
