@@ -66,7 +66,7 @@ namespace ScanBoardAccessor
                 data[94] = (byte)(scan.ConstData.CapabilityParam.MaxGamma >> 8);
 
                 data[130] = 0;//OutputCFRGB
-                data[142] = (byte)255;
+                data[142] = 255;
 
                 //重新计算获取ICRAM个数 
                 data[60] = (byte)(search(dataGroupInModuleArray) * scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DataGroupDriverChipNumPairArray[0].DriverChipNum);
@@ -85,7 +85,7 @@ namespace ScanBoardAccessor
                 // Rounds the point count up to whole groups of 20. For example 45 points gives 2
                 // full groups plus a remainder of 5, so 3 ICs.
                 int lastQuantity = (int)(scan.ConstData.CapabilityParam.PointCountPerDriver % 20);
-                scan.ConstData.CapabilityParam.ICNumber = (byte)((long)(scan.ConstData.CapabilityParam.PointCountPerDriver / 20) + ((lastQuantity > 0) ? 1 : 0));
+                scan.ConstData.CapabilityParam.ICNumber = (byte)(scan.ConstData.CapabilityParam.PointCountPerDriver / 20 + ((lastQuantity > 0) ? 1 : 0));
                 // Each IC takes 16 shift units, so 3 ICs give 48.
                 scan.ConstData.CapabilityParam.ShiftUnitCount = scan.ConstData.CapabilityParam.ICNumber * 16u;
 
@@ -112,7 +112,7 @@ namespace ScanBoardAccessor
                 data[60] = (byte)((CCT_Value >> 8) & 0xFF);
                 data[59] = (byte)(CCT_Value & 0xFF);
 
-                data[363] = (byte)0;//5PULSE
+                data[363] = 0;//5PULSE
             }
         }
 

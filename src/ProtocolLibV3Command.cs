@@ -253,7 +253,7 @@ namespace ScanBoardAccessor
             #endregion
             #region 温度校正
             // A card without TempCalibrationInfo starts from an enable byte of 0.
-            var tempPip = card.TempCalibrationInfo?.ThermaCalEn ?? (byte)0;
+            var tempPip = card.TempCalibrationInfo?.ThermaCalEn ?? 0;
 
             if (card?.ConstData?.CabinetConstructionInfo?.PropertySet?.FourthCorrectParameter?.LowGrayCorrectEn == true)
             {
@@ -403,7 +403,7 @@ namespace ScanBoardAccessor
                         {
                             // Each 32-bit gamma entry is split in two: the low 16 bits go to the R
                             // table and the high 16 bits to the G/B table, both little-endian.
-                            var gammaArray = GammaOperate.Get22BitGammaTable(card.ConstData.CapabilityParam.IsHighValid, card.ConstData.CapabilityParam.MaxGamma, (int)card.ConstData.CapabilityParam.GrayDepth);
+                            var gammaArray = GammaOperate.Get22BitGammaTable(card.ConstData.CapabilityParam.IsHighValid, card.ConstData.CapabilityParam.MaxGamma, card.ConstData.CapabilityParam.GrayDepth);
 
                             if (gammaArray != null)
                             {
@@ -425,7 +425,7 @@ namespace ScanBoardAccessor
 
                                 Set18BitGammaTable(gammaTable, isPublicD, listEquip, isBroad);
 
-                                SendPackage(GetPackage(new byte[1] { 0x012 }, 0x02000025, 0), isPublicD, listEquip, isBroad);
+                                SendPackage(GetPackage(new byte[1] { 0x12 }, 0x02000025, 0), isPublicD, listEquip, isBroad);
                                 SendPackage(GetPackage(new[] { (byte)0x03 }, 0x02000172, 0), isPublicD, listEquip, isBroad);
                                 SendPackage(GetPackage(new[] { (byte)101 }, 0x010000A7, 200), isPublicD, listEquip, isBroad);
                             }
@@ -694,7 +694,7 @@ namespace ScanBoardAccessor
                 SendNomalBright(card.VarData.DisplayParam.BrightPercent);
             }
 
-            SendPackage(GetPackage(new byte[1] { 0x001 }, 0x010000C6, 50), isPublicD, listEquip, isBroad);
+            SendPackage(GetPackage(new byte[1] { 0x01 }, 0x010000C6, 50), isPublicD, listEquip, isBroad);
             SaveCommand("Mode_Three.txt");
 
             if (isNCP)
@@ -852,7 +852,7 @@ namespace ScanBoardAccessor
                         // 22 Bit Gamma
                         else
                         {
-                            var gammaArray = GammaOperate.Get22BitGammaTable(card.ConstData.CapabilityParam.IsHighValid, card.ConstData.CapabilityParam.MaxGamma, (int)card.ConstData.CapabilityParam.GrayDepth);
+                            var gammaArray = GammaOperate.Get22BitGammaTable(card.ConstData.CapabilityParam.IsHighValid, card.ConstData.CapabilityParam.MaxGamma, card.ConstData.CapabilityParam.GrayDepth);
 
                             if (gammaArray != null && gammaArray.Length > 0)
                             {
@@ -1262,7 +1262,7 @@ namespace ScanBoardAccessor
             // chips; SetSetp2 later finishes that sequence.
             if (chip is not null && chip.ChipPlugin.IsSupportFrequency)
             {
-                SendPackage(GetPackage(new byte[1] { 0x003 }, 0x010000C1, 50, 0), isPublicD, listEquip, isBroad);
+                SendPackage(GetPackage(new byte[1] { 0x03 }, 0x010000C1, 50, 0), isPublicD, listEquip, isBroad);
             }
 
             // 发送Bin文件参数包
@@ -1312,7 +1312,7 @@ namespace ScanBoardAccessor
                 // timeout, only for version 3.0 or TB6300E chips.
                 if (chip.VsFreqVersion == 3.0 || chip.ChipPlugin.VsFreqVersion == Common.Public.Enums.FreVerionEnum.TB6300E)//3.0
                 {
-                    SendPackage(GetPackage(new byte[1] { 0x001 }, 0x010000C1, 0, 8000, 100), isPublicD, listEquip, isBroad);
+                    SendPackage(GetPackage(new byte[1] { 0x01 }, 0x010000C1, 0, 8000, 100), isPublicD, listEquip, isBroad);
                     SendPackage(GetPackage(new byte[1] { 0x00 }, 0x010000C1, 0, 5000, 100), isPublicD, listEquip, isBroad);
                 }
             }
@@ -1373,7 +1373,7 @@ namespace ScanBoardAccessor
             catch { }
         }
 
-        private PackageResult SendPackage(IPackage package, bool isPublicDevice = true, List<AbstractEquipment>? listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000)
+        private PackageResult SendPackage(IPackage package, bool isPublicDevice = true, List<AbstractEquipment> listEquipment = null, bool isBroadcast = false, int clientTimeout = 30000)
         {
             // While isSaveFile is true every package is queued into binPackAge and General is
             // returned instead of a real result; the batch methods set it true first, then false
@@ -1725,7 +1725,7 @@ namespace ScanBoardAccessor
             // a 2 s timeout. Both use a 1 s delay before and after.
             if (data == null)
             {
-                data = new byte[1] { 0x000 };
+                data = new byte[1] { 0x00 };
                 time = 15000;
             }
             else

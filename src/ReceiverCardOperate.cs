@@ -43,7 +43,7 @@ namespace ScanBoardAccessor
                 }
                 // The header holds the H marker, then the rows, then the columns, for either block
                 // size.
-                needws[0] = (byte)flashInfo.TopOInfoValidH;
+                needws[0] = flashInfo.TopOInfoValidH;
                 needws[1] = flashInfo.FlashRows;
                 needws[2] = flashInfo.FlashCols;
                 //每个光点的拓扑定义统一用固定的13位
@@ -310,7 +310,7 @@ namespace ScanBoardAccessor
                         // after the byte holding ScanType-1. Worked: ScanType 4 gives 0x10, 0x32,
                         // and the rest stay 0.
                         bTemp[j] = (byte)(((byte)value & 0x0F) + (((byte)(value + 1) & 0x0F) << 4));
-                        if (value + 2 >= (int)scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType)
+                        if (value + 2 >= scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].ScanType)
                         {
                             break;
                         }
@@ -390,19 +390,19 @@ namespace ScanBoardAccessor
             }
             needwr[121] = (byte)((scan.ConstData.CabinetConstructionInfo.PropertySet != null &&
                 scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet != null &&
-                scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.BrightnessSlowRiseSwitch == true) ? ((byte)0x05) : ((byte)0x00));
+                scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.BrightnessSlowRiseSwitch == true) ? 0x05 : 0x00);
             // EMC index 1, 2 and 3 map to 0x05, 0x15 and 0x25. Any other index, or missing flags,
             // gives 0x00.
             if (scan.ConstData.CabinetConstructionInfo.PropertySet == null || scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet == null)
-                needwr[122] = (byte)0x00;
+                needwr[122] = 0x00;
             else if (scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.EMCIndex == 1)
-                needwr[122] = (byte)0x05;
+                needwr[122] = 0x05;
             else if (scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.EMCIndex == 2)
-                needwr[122] = (byte)0x15;
+                needwr[122] = 0x15;
             else if (scan.ConstData.CabinetConstructionInfo.PropertySet.FunctionFlagPropertySet.EMCIndex == 3)
-                needwr[122] = (byte)0x25;
+                needwr[122] = 0x25;
             else
-                needwr[122] = (byte)0x00;
+                needwr[122] = 0x00;
 
             // Each data-group start position takes one byte from 131 upward.
             for (int i = 0; i < scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].StartPositionOfDataGroup.Length; i++)
@@ -712,11 +712,11 @@ namespace ScanBoardAccessor
             byte xBitHighValidEn = byte.Parse(xBitProp["xBitHighValidEn"].ToString());
             byte gray = byte.Parse(xBitProp["XBitGrayDepth"].ToString());
             // Any value other than "false" counts as true, including unexpected text.
-            bool isUseDefine = (xBitProp["IsUseDefaultGrayDepth"].ToString().ToLower().Equals("false") ? false : true);
+            bool isUseDefine = !xBitProp["IsUseDefaultGrayDepth"].ToString().ToLower().Equals("false");
             byte defineGray = byte.Parse(xBitProp["DefaultGrayDepth"].ToString());//根据芯片特性使用默认灰度深度
             //set return param refactor20170223
             byte scaleOfDot = isUseDefine ? defineGray : (byte)scan.ConstData.CapabilityParam.GrayDepth;
-            scan.ConstData.CapabilityParam.IsHighValid = xBitHighValidEn > 0 ? true : false;
+            scan.ConstData.CapabilityParam.IsHighValid = xBitHighValidEn > 0;
             // High-valid chips get bit 7 added to the gray depth. Worked: depth 14 becomes 142
             // (0x8E). IsHighValid is also stored on the card.
             scaleOfDot = xBitHighValidEn > 0 ? (byte)(scaleOfDot + 128) : scaleOfDot;

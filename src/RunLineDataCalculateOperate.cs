@@ -20,9 +20,9 @@ namespace ScanBoardAccessor
             int maxScanType = 0;
             foreach (var moduleInfo in moduleListInCabinet)
             {
-                if (maxScanType < (int)moduleInfo.ScanType)
+                if (maxScanType < moduleInfo.ScanType)
                 {
-                    maxScanType = (int)moduleInfo.ScanType;
+                    maxScanType = moduleInfo.ScanType;
                 }
             }
             return maxScanType;
