@@ -69,7 +69,7 @@ namespace ScanBoardAccessor
                 data[142] = 255;
 
                 //重新计算获取ICRAM个数 
-                data[60] = (byte)(search(dataGroupInModuleArray) * scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DataGroupDriverChipNumPairArray[0].DriverChipNum);
+                data[60] = (byte)(maxDataGroup * scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DataGroupDriverChipNumPairArray[0].DriverChipNum);
             }
             else if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == 176
                 || scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == 369)
@@ -127,7 +127,6 @@ namespace ScanBoardAccessor
             // {2,2,5} gives 2 and an empty array gives 0.
             int length = arr.Length;
             int maxcount = 0;
-            int maxvalue = 0;
             List<int> alreadysearch = new List<int>();
 
             for (int i = 0; i < length; )
@@ -151,7 +150,6 @@ namespace ScanBoardAccessor
                 if (count > maxcount)
                 {
                     maxcount = count;
-                    maxvalue = arr[i];
                 }
                 alreadysearch.Add(arr[i]);
                 i++;

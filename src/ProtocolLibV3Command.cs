@@ -949,7 +949,7 @@ namespace ScanBoardAccessor
         /// </summary>
         public List<PackageRequestV3> FormateVonversion(Dictionary<TBSGamma.GammaSource, List<Dictionary<bool, int[]>>> gammaTable)
         {
-            int len = 0;
+            int len = 4;
             List<byte[]> ggammaList = new List<byte[]>();
             List<PackageRequestV3> packageRequests = new List<PackageRequestV3>();
 
@@ -960,9 +960,6 @@ namespace ScanBoardAccessor
 
             foreach (var item in gammaTable)
             {
-                len = 4;
-
-                int[] gamma18Bit = new int[0];
                 List<Dictionary<bool, int[]>> gammalist = item.Value;
 
                 foreach (var gamma in gammalist)
@@ -970,7 +967,7 @@ namespace ScanBoardAccessor
                     // The lookup key is whether a true entry exists: the true table when it does,
                     // otherwise the false table; a dictionary with neither leaves gamma18Bit null,
                     // and GammaT then throws.
-                    gamma.TryGetValue(gamma.ContainsKey(true), out gamma18Bit);
+                    gamma.TryGetValue(gamma.ContainsKey(true), out int[] gamma18Bit);
                     ggammaList.Add(GammaT(gamma18Bit, len, 0, 24));
                 }
             }
@@ -1048,9 +1045,7 @@ namespace ScanBoardAccessor
             {
                 gammaValue = Math.Round(gammaValue, 2);
 
-                bool is10Bits = false;
-
-                var gammaInfo = GammaOperate.GettGammaTable(card, gammaValue, SourceBitDepth.GrayDepth8, is10Bits);
+                var gammaInfo = GammaOperate.GettGammaTable(card, gammaValue, SourceBitDepth.GrayDepth8, is10Bits: false);
 
                 if (card?.VarData?.DisplayParam?.Gamma != null)
                 {
@@ -1342,7 +1337,7 @@ namespace ScanBoardAccessor
             List<UInt64> idList = new List<UInt64>();
             Singleton.NormalSingleton<SelectedEquipmentManager>.Instance.SelectedEquipmentList.ForEach(c => idList.Add(c.Id));
             // The controller's reply is not checked, so Success is always returned.
-            var result = NormalSingleton<ControlBase>.Instance.SendURLData(NormalSingleton<ControlBase>.Instance.GetGamamJsonStr(idList, gamma, gammatype), NormalSingleton<ControlBase>.Instance.GetGamamUrl());
+            NormalSingleton<ControlBase>.Instance.SendURLData(NormalSingleton<ControlBase>.Instance.GetGamamJsonStr(idList, gamma, gammatype), NormalSingleton<ControlBase>.Instance.GetGamamUrl());
             return PackageResult.Success;
         }
 
@@ -1425,7 +1420,6 @@ namespace ScanBoardAccessor
                 SendPackage(GetPackage(new byte[1], 0x010000C6, 50, 0), isPublicD, listEquip, isBroad);
 
                 var chip = card.ChipList[card.SelectChipModelIndex] as IChipCommon;
-                var chip2 = card.ChipList[card.SelectChipModelIndex] as ICommunication2;
                 SendPackage(GetPackage(new byte[1] { 0x00 }, 0x02000001, 0, 0), isPublicD, listEquip, isBroad);
                 SendPackage(GetPackage(new byte[1] { 0x00 }, 0x020001E6, 0, 0), isPublicD, listEquip, isBroad);
                 SendPackage(GetPackage(new byte[2] { 0x00, 0x40 }, 0x020004A2, 0, 0), isPublicD, listEquip, isBroad);
@@ -1720,7 +1714,7 @@ namespace ScanBoardAccessor
         /// <returns></returns>
         public PackageResult SolidParam(bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false, byte[] data = null)
         {
-            int time = 0;
+            int time;
             // With no data given, a single zero byte is sent with a 15 s timeout; given data gets
             // a 2 s timeout. Both use a 1 s delay before and after.
             if (data == null)

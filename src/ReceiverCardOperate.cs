@@ -34,7 +34,6 @@ namespace ScanBoardAccessor
             }
             else
             {
-                needws = new byte[16];
                 int flashPointCount = flashInfo.FlashMessages.Length;
                 if(flashInfo.TopOInfoValidL == 0x02 && flashInfo.TopOInfoValidH == 0x05 && flashInfo.FlashMessages != null)//Refactor20170719 拓扑改变
                 {
@@ -245,7 +244,7 @@ namespace ScanBoardAccessor
             needwr[79] = (byte)scan.ConstData.CapabilityParam.TotalGclkUintCountPerScan;
             needwr[80] = (byte)((scan.ConstData.CapabilityParam.TotalGclkUintCountPerScan >> 8) & 0xFF);
             //0x28 CapabilityFlag
-            byte tmp = 0;
+            byte tmp;
             // Bit 0 enables correction logic when any of the five corrections is on. Brightness
             // and low-gray correction affect only this bit.
             if(!scan.ConstData.CabinetConstructionInfo.PropertySet.FourthCorrectParameter.ChromaCorrectEn && !scan.ConstData.CabinetConstructionInfo.PropertySet.FourthCorrectParameter.BrightnessEn &&
@@ -1013,8 +1012,6 @@ namespace ScanBoardAccessor
             }
             else
             {
-                temp = new List<OneGroupInCabinet>();
-
                 foreach (ModuleInfo item in moduleInfoList)
                 {
                     Dictionary<int, List<ModulePointInfo>> tobeMatched = item.ModulePointInfos.GroupBy(group => group.DataGroupIndex).ToDictionary(x=>x.Key,y=>y.ToList());

@@ -125,7 +125,6 @@ namespace ScanBoardAccessor
                 }
             }
 
-            maxSumOfScanPointInGroup = 0;
             foreach (var pointInDataGroup in eachGroupTotalPointInTable.Values)
             {
                 maxSumOfScanPointInGroup = Math.Max(maxSumOfScanPointInGroup, pointInDataGroup);
@@ -171,7 +170,7 @@ namespace ScanBoardAccessor
 
         private int GetOffSetPoint(int maxSumOfScanPointInGroup, Dictionary<int, int> eachGroupTotalPointInTable, List<int[]> eachSubGroupContainPointArrayList, int groupIndex, int connectIndex)
         {
-            int offsetPoint = 0;
+            int offsetPoint;
             if (groupIndex < 0 || groupIndex >= eachGroupTotalPointInTable.Count)
             {
                 offsetPoint = maxSumOfScanPointInGroup;
@@ -208,54 +207,43 @@ namespace ScanBoardAccessor
 
         private void ResetGroupPointTable(ref List<List<List<int[]>>> pointTableArrayListListList, int groupIndex, int connectIndex, int totalPointInTable, int offsetPoint, List<ModulePointInfo[]> subGroupPointTableList, int biasX, int biasY, int lineBias, ModuleDataDirectionType dataDirection, int connectPoint)
         {
-            try
+            // row是height
+            for (int row = 0; row < subGroupPointTableList.Count; row++)
             {
-                // The offset point is always a whole number of slots; this doubled value is not
-                // used below.
-                int num = offsetPoint * 2;
-
-                // row是height
-                for (int row = 0; row < subGroupPointTableList.Count; row++)
+                for (int col = 0; col < subGroupPointTableList[row].Length; col++)
                 {
-                    for (int col = 0; col < subGroupPointTableList[row].Length; col++)
+                    int x = subGroupPointTableList[row][col].X;
+                    int y = subGroupPointTableList[row][col].Y;
+                    // Slots left at (-1, -1) by GetSubGroupPointTableDatas carry no pixel and
+                    // keep PumpDataFlag in the table.
+                    if (x < 0 && y < 0)
                     {
-                        int x = subGroupPointTableList[row][col].X;
-                        int y = subGroupPointTableList[row][col].Y;
-                        // Slots left at (-1, -1) by GetSubGroupPointTableDatas carry no pixel and
-                        // keep PumpDataFlag in the table.
-                        if (x < 0 && y < 0)
-                        {
-                            continue;
-                        }
-
-                        int bias_x = x + biasX;
-
-                        if (dataDirection == ModuleDataDirectionType.BottomLeft2TopRight)
-                        {
-                            bias_x -= lineBias;
-                        }
-
-                        int bias_y = y + biasY;
-                        if (dataDirection == ModuleDataDirectionType.TopRight2BottomLeft)
-                        {
-                            bias_y -= lineBias;
-                        }
-                        int dataGroupInCabinet = groupIndex;
-                        int scanIndex = subGroupPointTableList[row][col].ScanIndex;
-                        // A point's slot in the group row is its own position inside the module,
-                        // plus the points of modules cascaded at lower connect indices, plus the
-                        // group's offset, so shorter groups are padded at the front and end flush
-                        // with the longest.
-                        int positionIndex = subGroupPointTableList[row][col].PositionIndex + connectPoint + offsetPoint;
-
-                        pointTableArrayListListList[dataGroupInCabinet][scanIndex][positionIndex][0] = bias_x;
-                        pointTableArrayListListList[dataGroupInCabinet][scanIndex][positionIndex][1] = bias_y;
+                        continue;
                     }
+
+                    int bias_x = x + biasX;
+
+                    if (dataDirection == ModuleDataDirectionType.BottomLeft2TopRight)
+                    {
+                        bias_x -= lineBias;
+                    }
+
+                    int bias_y = y + biasY;
+                    if (dataDirection == ModuleDataDirectionType.TopRight2BottomLeft)
+                    {
+                        bias_y -= lineBias;
+                    }
+                    int dataGroupInCabinet = groupIndex;
+                    int scanIndex = subGroupPointTableList[row][col].ScanIndex;
+                    // A point's slot in the group row is its own position inside the module,
+                    // plus the points of modules cascaded at lower connect indices, plus the
+                    // group's offset, so shorter groups are padded at the front and end flush
+                    // with the longest.
+                    int positionIndex = subGroupPointTableList[row][col].PositionIndex + connectPoint + offsetPoint;
+
+                    pointTableArrayListListList[dataGroupInCabinet][scanIndex][positionIndex][0] = bias_x;
+                    pointTableArrayListListList[dataGroupInCabinet][scanIndex][positionIndex][1] = bias_y;
                 }
-            }
-            catch (Exception ex)
-            {
-                throw;
             }
         }
 
@@ -380,70 +368,60 @@ namespace ScanBoardAccessor
             // y} pair preset to PumpDataFlag to mark empty slots.
             List<List<List<int[]>>> pointTable = new List<List<List<int[]>>>();
 
-            try
+            // The table is sized by the logical group count while the offsets come from
+            // physical-group totals; a data group index at or beyond the logical count makes
+            // ResetGroupPointTable throw, and the exception is passed on to the caller.
+            for (int i = 0; i < logicalTotalDataGroupNum; i++)
             {
-                // The table is sized by the logical group count while the offsets come from
-                // physical-group totals; a data group index at or beyond the logical count makes
-                // ResetGroupPointTable throw, and the exception is passed on to the caller.
-                for (int i = 0; i < logicalTotalDataGroupNum; i++)
+                List<List<int[]>> lists = new List<List<int[]>>();
+                for (int j = 0; j < maxScanMode; j++)
                 {
-                    List<List<int[]>> lists = new List<List<int[]>>();
-                    for (int j = 0; j < maxScanMode; j++)
+                    List<int[]> arrList = new List<int[]>();
+                    for (int k = 0; k < maxSumOfScanPointInGroup; k++)
                     {
-                        List<int[]> arrList = new List<int[]>();
-                        for (int k = 0; k < maxSumOfScanPointInGroup; k++)
-                        {
-                            arrList.Add(new int[2] { PumpDataFlag, PumpDataFlag });
-                        }
-                        lists.Add(arrList);
+                        arrList.Add(new int[2] { PumpDataFlag, PumpDataFlag });
                     }
-                    pointTable.Add(lists);
+                    lists.Add(arrList);
                 }
-
-                //Key是总数据组
-                Dictionary<int, Dictionary<int, int>> groupPointNumDic = GetSubGroupPointDictionary(sortModules);
-
-                for (int m = 0; m < sortModules.Count; m++)
-                {
-                    int groupCountInModule = sortModules[m].ModuleGroupInfoArr.Length;
-                    Dictionary<int, List<ModulePointInfo[]>> SubGroupPointTableDatas = GetSubGroupPointTableDatas(sortModules[m].ModulePointInfos, sortModules[m].ModuleGroupInfoArr, maxScanMode, sortModules[m].TotalPointInTable);
-
-                    for (int n = 0; n < groupCountInModule; n++)
-                    {
-                        int dataGroup = sortModules[m].ModuleGroupInfoArr[n].DataGroupInCabinet;
-                        int connectIndex = sortModules[m].ModuleGroupInfoArr[n].ConnectIndexOfRunLine;
-
-                        ModuleDataDirectionType dataDirection = sortModules[m].DataDirectionType;
-
-                        int moduleBiasX = 0;
-                        int moduleBiasY = 0;
-
-                        moduleBiasX = sortModules[m].OffsetX;
-                        moduleBiasY = sortModules[m].OffsetY;
-
-                        // A group entry whose data group holds none of this module's points is
-                        // skipped, leaving its slots empty.
-                        if (!SubGroupPointTableDatas.ContainsKey(dataGroup))
-                        {
-                            continue;
-                        }
-
-                        //当前dataGroup第一个outIndxe的点表开始的偏移量
-                        int offsetPoint = GetOffSetPoint(maxSumOfScanPointInGroup, eachGroupTotalPointInTable,
-                            eachSubGroupContainPointArrayList, dataGroup, connectIndex);
-
-                        int connectPoint = GetConnectPointNum(groupPointNumDic, dataGroup, connectIndex);
-
-                        //将当前模组进行填充
-                        ResetGroupPointTable(ref pointTable, dataGroup, connectIndex, sortModules[m].TotalPointInTable,
-                            offsetPoint, SubGroupPointTableDatas[dataGroup], moduleBiasX, moduleBiasY, 0,
-                            sortModules[m].DataDirectionType, connectPoint);
-                    }
-                }
+                pointTable.Add(lists);
             }
-            catch (Exception ex)
+
+            //Key是总数据组
+            Dictionary<int, Dictionary<int, int>> groupPointNumDic = GetSubGroupPointDictionary(sortModules);
+
+            for (int m = 0; m < sortModules.Count; m++)
             {
-                throw;
+                int groupCountInModule = sortModules[m].ModuleGroupInfoArr.Length;
+                Dictionary<int, List<ModulePointInfo[]>> SubGroupPointTableDatas = GetSubGroupPointTableDatas(sortModules[m].ModulePointInfos, sortModules[m].ModuleGroupInfoArr, maxScanMode, sortModules[m].TotalPointInTable);
+
+                for (int n = 0; n < groupCountInModule; n++)
+                {
+                    int dataGroup = sortModules[m].ModuleGroupInfoArr[n].DataGroupInCabinet;
+                    int connectIndex = sortModules[m].ModuleGroupInfoArr[n].ConnectIndexOfRunLine;
+
+                    ModuleDataDirectionType dataDirection = sortModules[m].DataDirectionType;
+
+                    int moduleBiasX = sortModules[m].OffsetX;
+                    int moduleBiasY = sortModules[m].OffsetY;
+
+                    // A group entry whose data group holds none of this module's points is
+                    // skipped, leaving its slots empty.
+                    if (!SubGroupPointTableDatas.ContainsKey(dataGroup))
+                    {
+                        continue;
+                    }
+
+                    //当前dataGroup第一个outIndxe的点表开始的偏移量
+                    int offsetPoint = GetOffSetPoint(maxSumOfScanPointInGroup, eachGroupTotalPointInTable,
+                        eachSubGroupContainPointArrayList, dataGroup, connectIndex);
+
+                    int connectPoint = GetConnectPointNum(groupPointNumDic, dataGroup, connectIndex);
+
+                    //将当前模组进行填充
+                    ResetGroupPointTable(ref pointTable, dataGroup, connectIndex, sortModules[m].TotalPointInTable,
+                        offsetPoint, SubGroupPointTableDatas[dataGroup], moduleBiasX, moduleBiasY, 0,
+                        sortModules[m].DataDirectionType, connectPoint);
+                }
             }
 
             return pointTable;
@@ -615,8 +593,6 @@ namespace ScanBoardAccessor
                     }
                 }
             }
-
-            int runlineLength = GetRunLineSize(maxScanMode, maxSumOfScanPointInGroup, logicalTotalDataGroupCount_PhysicalMode, cabinetConstructionInfo.IsLargePayLoad);
 
             return GetPointTableFromSZ(cabinetConstructionInfo.IsLargePayLoad, zs);
         }
