@@ -21,16 +21,16 @@ namespace ScanBoardAccessor
             }
 
             ////把数据扩展为16的整数倍
-            int oldMock16 = data.Length % 16;
-            if (oldMock16 == 0)
+            int oldMod16 = data.Length % 16;
+            if (oldMod16 == 0)
             {
                 // Data already a multiple of 16 comes back as the same array, not a copy.
                 return data;
             }
 
             // Zero bytes are appended, so 20 bytes become 32.
-            oldMock16 = 16 - oldMock16;
-            return ArrayUtils.Append<byte>(data, new byte[oldMock16]);
+            oldMod16 = 16 - oldMod16;
+            return ArrayUtils.Append<byte>(data, new byte[oldMod16]);
         }
 
         #region  布局参数从BYTE数组给扫描板
@@ -58,10 +58,10 @@ namespace ScanBoardAccessor
                 int maxDataGroup = search(dataGroupInModuleArray);
                 // Three shift positions per driver point, written little-endian into bytes 50 and
                 // 51.
-                int shifNumber = scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].OneChipDriverPointNum * 3;
+                int shiftNumber = scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].OneChipDriverPointNum * 3;
 
-                data[50] = (byte)shifNumber;
-                data[51] = (byte)(shifNumber >> 8);
+                data[50] = (byte)shiftNumber;
+                data[51] = (byte)(shiftNumber >> 8);
                 data[93] = (byte)scan.ConstData.CapabilityParam.MaxGamma;
                 data[94] = (byte)(scan.ConstData.CapabilityParam.MaxGamma >> 8);
 

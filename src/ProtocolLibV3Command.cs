@@ -171,17 +171,17 @@ namespace ScanBoardAccessor
             scanData[2] = data[2];
 
             SendPackage(GetPackage(new byte[1] { 0x05 }, 0x0200010C, 0, 0), true, clientTimeout: 2000);
-            var reslut = SendPackage(GetPackage(scanData, 0x0200010D, 0, 0), true, clientTimeout: 2000);
+            var result = SendPackage(GetPackage(scanData, 0x0200010D, 0, 0), true, clientTimeout: 2000);
 
             // Register 0x010000C1 is written only when the 0x0200010D write succeeds, and only
             // after a 20 ms wait; any other result is returned as is.
-            if (reslut == PackageResult.Success)
+            if (result == PackageResult.Success)
             {
                 Thread.Sleep(20);
                 return SendPackage(GetPackage(new byte[1] { 0 }, 0x010000C1, 0, 0), true, clientTimeout: 2000);
             }
 
-            return reslut;
+            return result;
         }
 
         /// <summary>
@@ -235,9 +235,9 @@ namespace ScanBoardAccessor
             #endregion
             //ncp空间
             SetNcpSpace(isPublicD, listEquip, isBroad);
-            SetSetp1(chip, chip2, isPublicD, listEquip, isBroad);
+            SetStep1(chip, chip2, isPublicD, listEquip, isBroad);
             SetDecodeParam(chip);
-            SetSetp2(chip, isPublicD, listEquip, isBroad);
+            SetStep2(chip, isPublicD, listEquip, isBroad);
             #endregion
 
             #region 发送使能
@@ -253,18 +253,18 @@ namespace ScanBoardAccessor
             #endregion
             #region 温度校正
             // A card without TempCalibrationInfo starts from an enable byte of 0.
-            var tempPip = card.TempCalibrationInfo?.ThermaCalEn ?? 0;
+            var thermalEnable = card.TempCalibrationInfo?.ThermaCalEn ?? 0;
 
             if (card?.ConstData?.CabinetConstructionInfo?.PropertySet?.FourthCorrectParameter?.LowGrayCorrectEn == true)
             {
                 // Bit 1 (0x02) of this byte follows the low-gray correction flag: it is set when
                 // the flag is on and cleared with mask 0xFD when it is off; the other bits keep
                 // ThermaCalEn.
-                tempPip = (byte)(0x02 | tempPip);
+                thermalEnable = (byte)(0x02 | thermalEnable);
             }
             else
             {
-                tempPip = (byte)(0xfd & tempPip);
+                thermalEnable = (byte)(0xfd & thermalEnable);
             }
 
             // Temperature data is sent only when calibration is switched on and Data is non-empty;
@@ -280,7 +280,7 @@ namespace ScanBoardAccessor
                 // are ignored.
                 if (obj.Count > 0)
                 {
-                    SendPackage(GetPackage(new byte[1] { tempPip }, 0x020001F9, 100), isPublicD, listEquip, isBroad);
+                    SendPackage(GetPackage(new byte[1] { thermalEnable }, 0x020001F9, 100), isPublicD, listEquip, isBroad);
                     SendPackage(GetPackage(new byte[1] { temperatureCalibrationInfo.ThermaCalBlendPara }, 0x020001FA, 100), isPublicD, listEquip, isBroad);
                     // The data write at 0x2C000000 sits between 0x05 and 0x00 written to
                     // 0x01000075, and SendThermal uses the same bracket.
@@ -375,9 +375,9 @@ namespace ScanBoardAccessor
 
             #endregion
             // The enable byte is written again here with no delay, after SendThermal may have
-            // written its own value to 0x020001F9, so this tempPip is the last one the batch
+            // written its own value to 0x020001F9, so this thermalEnable is the last one the batch
             // holds.
-            SendPackage(GetPackage(new byte[1] { tempPip }, 0x020001F9, 0), isPublicD, listEquip, isBroad);
+            SendPackage(GetPackage(new byte[1] { thermalEnable }, 0x020001F9, 0), isPublicD, listEquip, isBroad);
             #region 发送亮度，行时间补偿，色彩校正帧，动态校正，GAMMA
             // SendNomalBright is inside the batch, so its two brightness writes are queued like
             // the rest, and it also updates the stored brightness.
@@ -685,9 +685,9 @@ namespace ScanBoardAccessor
             // These helpers run with their default arguments (public device, no equipment list);
             // in queue mode that only matters once the queued packages are sent.
             SetNcpSpace();
-            SetSetp1(chip, chip2);
+            SetStep1(chip, chip2);
             SetDecodeParam(chip);
-            SetSetp2(chip);
+            SetStep2(chip);
 
             if (!isNCP)
             {
@@ -752,8 +752,8 @@ namespace ScanBoardAccessor
             // Freq mode and run the full multi-mode sequence.
             if (chip.ChipPlugin.IsSupportFrequency)
             {
-                SetSetp1(chip, chip2);
-                SetSetp2(chip);
+                SetStep1(chip, chip2);
+                SetStep2(chip);
             }
             else
             {
@@ -1088,11 +1088,11 @@ namespace ScanBoardAccessor
             CovertOperate.UpdateCardSoft(card);
             // Each block is converted from NcpSpace again before it is read, so the four extracts
             // start from the same space data.
-            var cabnet = CovertOperate.GetCabnietData(CovertOperate.ConvertSpacetoData(card.NcpSpace));
+            var cabinet = CovertOperate.GetCabnietData(CovertOperate.ConvertSpacetoData(card.NcpSpace));
             var common = CovertOperate.CommonData(CovertOperate.ConvertSpacetoData(card.NcpSpace));
             var utf = CovertOperate.UTFData(CovertOperate.ConvertSpacetoData(card.NcpSpace));
             var brightness = CovertOperate.GetBrightnessInfo(CovertOperate.ConvertSpacetoData(card.NcpSpace));
-            SendPackage(GetPackage(cabnet, 0x06000200), isPublicD, listEquip, isBroad);
+            SendPackage(GetPackage(cabinet, 0x06000200), isPublicD, listEquip, isBroad);
             SendPackage(GetPackage(common, 0x060003FF), isPublicD, listEquip, isBroad);
             SendPackage(GetPackage(utf, 0x060003CA), isPublicD, listEquip, isBroad);
             SendPackage(GetPackage(brightness, 0x060003CC), isPublicD, listEquip, isBroad);
@@ -1219,29 +1219,29 @@ namespace ScanBoardAccessor
                 SendPackage(GetPackage(new byte[1] { 0x05 }, 0x0600034E), isPublicD, listEquip, isBroad);
                 SendPackage(GetPackage(tempCal, 0x45000200), isPublicD, listEquip, isBroad);
 
-                var bufVlaue = new byte[512];
+                var lutBuffer = new byte[512];
                 // The LUT buffer holds 256 ushort entries; more than 256 overflows the 512-byte
                 // buffer, and fewer leaves the rest at zero.
                 for (int i = 0; i < temperatureCalibrationInfo.InDivisionLutRdData.Length; i++)
                 {
                     var t = BitConverter.GetBytes((ushort)temperatureCalibrationInfo.InDivisionLutRdData[i]);
-                    t.CopyTo(bufVlaue, i * 2);
+                    t.CopyTo(lutBuffer, i * 2);
                 }
-                SendPackage(GetPackage(bufVlaue, 0x45000000), isPublicD, listEquip, isBroad);
+                SendPackage(GetPackage(lutBuffer, 0x45000000), isPublicD, listEquip, isBroad);
 
                 // The enable byte starts at 0x51 or 0x50 depending on IsSwitch, and bit 1 follows
                 // the low-gray flag as it does in SendScanBord.
-                byte panp = (byte)(temperatureCalibrationInfo.IsSwitch ? 0x51 : 0x50);
+                byte thermalEnable = (byte)(temperatureCalibrationInfo.IsSwitch ? 0x51 : 0x50);
                 if (card?.ConstData?.CabinetConstructionInfo?.PropertySet?.FourthCorrectParameter?.LowGrayCorrectEn == true)
                 {
-                    panp = (byte)(0x02 | panp);
+                    thermalEnable = (byte)(0x02 | thermalEnable);
                 }
                 else
                 {
-                    panp = (byte)(0xfd & panp);
+                    thermalEnable = (byte)(0xfd & thermalEnable);
                 }
 
-                SendPackage(GetPackage(new byte[1] { panp }, 0x020001F9, 100), isPublicD, listEquip, isBroad);
+                SendPackage(GetPackage(new byte[1] { thermalEnable }, 0x020001F9, 100), isPublicD, listEquip, isBroad);
                 SendPackage(GetPackage(new byte[1] { temperatureCalibrationInfo.ThermaCalBlendPara }, 0x020001FA, 100), isPublicD, listEquip, isBroad);
             }
         }
@@ -1251,10 +1251,10 @@ namespace ScanBoardAccessor
         /// </summary>
         /// <param name="chip">芯片插件</param>
         /// <param name="chip2">Bin文件插件</param>
-        private void SetSetp1(IChipCommon chip, ICommunication2 chip2, bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        private void SetStep1(IChipCommon chip, ICommunication2 chip2, bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
             // Writing 0x03 to 0x010000C1 before the bin blocks is done only for frequency-capable
-            // chips; SetSetp2 later finishes that sequence.
+            // chips; SetStep2 later finishes that sequence.
             if (chip is not null && chip.ChipPlugin.IsSupportFrequency)
             {
                 SendPackage(GetPackage(new byte[1] { 0x03 }, 0x010000C1, 50, 0), isPublicD, listEquip, isBroad);
@@ -1299,7 +1299,7 @@ namespace ScanBoardAccessor
         /// 设置step2参数
         /// </summary>
         /// <param name="chip"></param>
-        private void SetSetp2(IChipCommon chip, bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false)
+        private void SetStep2(IChipCommon chip, bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
             if (chip is not null && chip.ChipPlugin.IsSupportFrequency)
             {
@@ -1594,20 +1594,20 @@ namespace ScanBoardAccessor
                 return PackageResult.ParameterException;
             }
 
-            byte[] RowsCtrlByDataGroup = new byte[8];
+            byte[] rowsCtrlData = new byte[8];
 
             // The packet is always 8 bytes: longer input is cut, shorter input is padded with
             // zeros.
             if (rowsCtrlByDataGroup.Length > 8)
             {
-                Array.Copy(rowsCtrlByDataGroup, RowsCtrlByDataGroup, RowsCtrlByDataGroup.Length);
+                Array.Copy(rowsCtrlByDataGroup, rowsCtrlData, rowsCtrlData.Length);
             }
             else
             {
-                Array.Copy(rowsCtrlByDataGroup, RowsCtrlByDataGroup, rowsCtrlByDataGroup.Length);
+                Array.Copy(rowsCtrlByDataGroup, rowsCtrlData, rowsCtrlByDataGroup.Length);
             }
 
-            return SendPackage(GetPackage(RowsCtrlByDataGroup, 0x02000047, 0, 0), true, clientTimeout: 2000);
+            return SendPackage(GetPackage(rowsCtrlData, 0x02000047, 0, 0), true, clientTimeout: 2000);
         }
 
         /// <summary>

@@ -194,8 +194,8 @@ namespace ScanBoardAccessor
             const string strChipFuncKey = "ChipFunction";
             // The chip function byte comes from the chip script's getBaseProp result. byte.Parse
             // throws if the key is missing or the value is not a number from 0 to 255.
-            JObject RETbaseProp = JsonConvert.DeserializeObject(NormalSingleton<ChipManager>.Instance.CallToJs((ModuleChipType)(scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType), "getBaseProp").ToString()) as JObject;//使用新的读取方式
-            needwr[35] = byte.Parse(RETbaseProp[strChipFuncKey].ToString());
+            JObject baseProp = JsonConvert.DeserializeObject(NormalSingleton<ChipManager>.Instance.CallToJs((ModuleChipType)(scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType), "getBaseProp").ToString()) as JObject;//使用新的读取方式
+            needwr[35] = byte.Parse(baseProp[strChipFuncKey].ToString());
 
             needwr[36] = (byte)scan.ConstData.CapabilityParam.AddrExtendData;
             needwr[37] = (byte)scan.ConstData.CapabilityParam.GrayDepth;
@@ -336,10 +336,10 @@ namespace ScanBoardAccessor
             {
                 //RGB 映射，2^4
                 //printout 566,S0-0,S1-1,S2-2,S3-3
-                byte[] RGBMapping = scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].RgbCode;
+                byte[] rgbMapping = scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].RgbCode;
                 // Four 2-bit channel codes are packed from bit 0 upward. The identity order
                 // {0,1,2,3} gives 0xE4.
-                needwr[92] = (byte)(RGBMapping[0] | (RGBMapping[1] << 2) | (RGBMapping[2] << 4) | (RGBMapping[3] << 6));
+                needwr[92] = (byte)(rgbMapping[0] | (rgbMapping[1] << 2) | (rgbMapping[2] << 4) | (rgbMapping[3] << 6));
             }
 
             //Gamma
@@ -946,9 +946,9 @@ namespace ScanBoardAccessor
 
                         Dictionary<int, List<OneGroupInCabinet>> allMain = oneCabinetGroupinfo.GroupBy(item => item.OffSetY).ToDictionary(x => x.Key, y => y.ToList());
                         oneCabinetGroupinfo.Clear();
-                        foreach (int hangxu in allMain.Keys)
+                        foreach (int rowOffsetY in allMain.Keys)
                         {
-                            List<OneGroupInCabinet> tem = allMain[hangxu].OrderBy(oneGeoup => oneGeoup.OffSetX).ToList();
+                            List<OneGroupInCabinet> tem = allMain[rowOffsetY].OrderBy(oneGroup => oneGroup.OffSetX).ToList();
                             //能排序成功需要加ToList()
                             oneCabinetGroupinfo.AddRange(tem);
                         }
@@ -1015,16 +1015,16 @@ namespace ScanBoardAccessor
                 foreach (ModuleInfo item in moduleInfoList)
                 {
                     Dictionary<int, List<ModulePointInfo>> tobeMatched = item.ModulePointInfos.GroupBy(group => group.DataGroupIndex).ToDictionary(x=>x.Key,y=>y.ToList());
-                    ModuleGroupInfo[] temp1 = item.ModuleGroupInfoArr;
-                    for (int oneGroup = 0; oneGroup < temp1.Length; oneGroup++)
+                    ModuleGroupInfo[] moduleGroups = item.ModuleGroupInfoArr;
+                    for (int oneGroup = 0; oneGroup < moduleGroups.Length; oneGroup++)
                     {
                         int oneGroupX = 0;
                         int oneGroupY = 0;
-                        if (tobeMatched != null && tobeMatched.ContainsKey(temp1[oneGroup].DataGroupInModule))
+                        if (tobeMatched != null && tobeMatched.ContainsKey(moduleGroups[oneGroup].DataGroupInModule))
                         {
                             // If every point of a group has a negative coordinate, Min throws on
                             // the empty list.
-                            List<ModulePointInfo> xyList = tobeMatched[temp1[oneGroup].DataGroupInModule].FindAll(info => info.X >= 0 && info.Y >= 0);
+                            List<ModulePointInfo> xyList = tobeMatched[moduleGroups[oneGroup].DataGroupInModule].FindAll(info => info.X >= 0 && info.Y >= 0);
                             List<int> maxMinX = xyList.Select(item1 => item1.X).ToList();
                             List<int> maxMinY = xyList.Select(item1 => item1.Y).ToList();
                             oneGroupX = maxMinX.Min() + item.OffsetX;//最小X+module口X坐标
@@ -1033,8 +1033,8 @@ namespace ScanBoardAccessor
                         OneGroupInCabinet constructTemp = new OneGroupInCabinet();
                         constructTemp.OffSetX = oneGroupX;
                         constructTemp.OffSetY = oneGroupY;
-                        constructTemp.GroupIndexInCabinet = temp1[oneGroup].DataGroupInCabinet;
-                        int matchIndex = temp.FindIndex(item1 => item1.GroupIndexInCabinet == temp1[oneGroup].DataGroupInCabinet);
+                        constructTemp.GroupIndexInCabinet = moduleGroups[oneGroup].DataGroupInCabinet;
+                        int matchIndex = temp.FindIndex(item1 => item1.GroupIndexInCabinet == moduleGroups[oneGroup].DataGroupInCabinet);
                         if (matchIndex < 0)
                         {
                             temp.Add(constructTemp);
@@ -1067,10 +1067,10 @@ namespace ScanBoardAccessor
                             continue;
                         }
 
-                        int eye = irCabinetProp.ModuleInfos[i].ModuleGroupInfoArr[j].DataGroupInCabinet;
-                        if (!dicIndex.ContainsKey(eye))
+                        int dataGroupInCabinet = irCabinetProp.ModuleInfos[i].ModuleGroupInfoArr[j].DataGroupInCabinet;
+                        if (!dicIndex.ContainsKey(dataGroupInCabinet))
                         {
-                            dicIndex.Add(eye, eye);
+                            dicIndex.Add(dataGroupInCabinet, dataGroupInCabinet);
                         }
                     }
                 }
@@ -1142,22 +1142,22 @@ namespace ScanBoardAccessor
             {
                 return;
             }
-            JObject RETbaseProp = JsonConvert.DeserializeObject(group.ToString()) as JObject;
+            JObject baseProp = JsonConvert.DeserializeObject(group.ToString()) as JObject;
 
-            if (RETbaseProp["RegCfgMode"] != null)
+            if (baseProp["RegCfgMode"] != null)
             {
-                data[490] = byte.Parse(RETbaseProp["RegCfgMode"].ToString());
+                data[490] = byte.Parse(baseProp["RegCfgMode"].ToString());
             }
-            if (RETbaseProp["CfgRegNum"] != null)
+            if (baseProp["CfgRegNum"] != null)
             {
-                data[491] = byte.Parse(RETbaseProp["CfgRegNum"].ToString());
+                data[491] = byte.Parse(baseProp["CfgRegNum"].ToString());
             }
             data[492] = scan.ConstData.CapabilityParam.Driver24BitEn;
-            if (RETbaseProp["DrivedDclkModeContinuation"] != null && RETbaseProp["DrivedDclkMode"] != null && RETbaseProp["LatchCountMode"] != null && RETbaseProp["LacthEndMode"] != null)
+            if (baseProp["DrivedDclkModeContinuation"] != null && baseProp["DrivedDclkMode"] != null && baseProp["LatchCountMode"] != null && baseProp["LacthEndMode"] != null)
             {
                 // Mode bits are packed as end(7:6), count(5:4), DCLK(3:2), continuation(1:0).
                 // Worked: 1, 2, 1, 0 gives 0x40 | 0x20 | 0x04 | 0x00 = 0x64.
-                data[493] = (byte)(byte.Parse(RETbaseProp["LacthEndMode"].ToString()) << 6 | byte.Parse(RETbaseProp["LatchCountMode"].ToString()) << 4 | byte.Parse(RETbaseProp["DrivedDclkMode"].ToString()) << 2 | byte.Parse(RETbaseProp["DrivedDclkModeContinuation"].ToString()));
+                data[493] = (byte)(byte.Parse(baseProp["LacthEndMode"].ToString()) << 6 | byte.Parse(baseProp["LatchCountMode"].ToString()) << 4 | byte.Parse(baseProp["DrivedDclkMode"].ToString()) << 2 | byte.Parse(baseProp["DrivedDclkModeContinuation"].ToString()));
             }
         }
     }
