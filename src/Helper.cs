@@ -222,7 +222,7 @@ namespace ScanBoardAccessor
             {
                 // Output is capped at 256 bytes and extra input is dropped. Unlike
                 // GetBytesFromString, this never overflows the buffer.
-                if (i == 256)
+                if (i == byteBuffer.Length)
                 {
                     break;
                 }

@@ -475,7 +475,7 @@ namespace ScanBoardAccessor
 
                 // The controller gamma is pushed only when the gamma is not custom, so a custom
                 // table on the card is not overwritten.
-                if (Nova.DMLayer.Object.CommonConstValue.Instance.ReceiverCardInstance.VarData.DisplayParam.Gamma.IsCustomGamma == false)
+                if (card.VarData.DisplayParam.Gamma.IsCustomGamma == false)
                 {
                     UpdateGamma(SendScanBoardParameters.Instance.GammaValue);
                 }
@@ -928,7 +928,7 @@ namespace ScanBoardAccessor
                             gammaData[0] |= 0x40;
                         }
 
-                        return SendPackage(GetPackage(gammaData, 0x02000000, 0, 0), true, clientTimeout: clientTimeout);
+                        return SendPackage(GetPackage(gammaData, ScanBoardOperate.DisplayParamAddress, 0, 0), true, clientTimeout: clientTimeout);
                     }
                 }
                 else
@@ -1064,7 +1064,7 @@ namespace ScanBoardAccessor
                     gammaData[0] |= 0x40;
                 }
 
-                packages.Add(GetPackage(gammaData, 0x02000000, 0, 0));
+                packages.Add(GetPackage(gammaData, ScanBoardOperate.DisplayParamAddress, 0, 0));
             }
 
             return packages;
@@ -1660,7 +1660,7 @@ namespace ScanBoardAccessor
                 return PackageResult.ParameterException;
             }
 
-            return SendPackage(GetPackage(data, 0x03000000, 0, 0), true, clientTimeout: 2000);
+            return SendPackage(GetPackage(data, ScanBoardOperate.PointTableAddress, 0, 0), true, clientTimeout: 2000);
         }
 
         public PackageResult SetSmartModeGenerateLineTable()

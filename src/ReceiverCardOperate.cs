@@ -737,7 +737,7 @@ namespace ScanBoardAccessor
         /// <param name="data"></param>
         private static void SetChipType(ReceiverCard scan, byte[] data)
         {
-            if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)Nova.DMLayer.Common.ModuleChipType.Chip_MY9758)
+            if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)ModuleChipType.Chip_MY9758)
             {
                 data[12] = 0xF5;
             }
@@ -748,17 +748,17 @@ namespace ScanBoardAccessor
             else
             {
                 data[12] = 0xFF;
-                if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)Nova.DMLayer.Common.ModuleChipType.Chip_ICND2016)//283
+                if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)ModuleChipType.Chip_ICND2016)//283
                 {
                     data[503] = 0x07;
                     data[504] = 0x00;
                 }
-                else if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)Nova.DMLayer.Common.ModuleChipType.Chip_ICND2060)
+                else if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)ModuleChipType.Chip_ICND2060)
                 {
                     data[503] = 0x43;
                     data[504] = 0x00;
                 }
-                else if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)Nova.DMLayer.Common.ModuleChipType.Chip_ICND2012)
+                else if (scan.ConstData.CabinetConstructionInfo.ModuleInfos[0].DriverChipType == (ushort)ModuleChipType.Chip_ICND2012)
                 {
                     data[503] = 0x13;
                     data[504] = 0x00;
@@ -872,7 +872,7 @@ namespace ScanBoardAccessor
                 }
                 return arr2;
             }
-            else if (scan.ConstData.CabinetConstructionInfo.ModuleDriverChipType == (ushort)Nova.DMLayer.Common.ModuleChipType.Chip_KK9683A)
+            else if (scan.ConstData.CabinetConstructionInfo.ModuleDriverChipType == (ushort)ModuleChipType.Chip_KK9683A)
             {
                 // 776 = 97 * 8. All groups but the last are packed from offset 0 with VRed in
                 // bytes 6..7, and the last group always goes in the final 8-byte slot at 768.
