@@ -1025,10 +1025,10 @@ namespace ScanBoardAccessor
                             // If every point of a group has a negative coordinate, Min throws on
                             // the empty list.
                             List<ModulePointInfo> xyList = tobeMatched[moduleGroups[oneGroup].DataGroupInModule].FindAll(info => info.X >= 0 && info.Y >= 0);
-                            List<int> maxMinX = xyList.Select(item1 => item1.X).ToList();
-                            List<int> maxMinY = xyList.Select(item1 => item1.Y).ToList();
-                            oneGroupX = maxMinX.Min() + item.OffsetX;//最小X+module口X坐标
-                            oneGroupY = maxMinY.Min() + item.OffsetY;//最小Y+module口Y坐标
+                            List<int> xValues = xyList.Select(item1 => item1.X).ToList();
+                            List<int> yValues = xyList.Select(item1 => item1.Y).ToList();
+                            oneGroupX = xValues.Min() + item.OffsetX;//最小X+module口X坐标
+                            oneGroupY = yValues.Min() + item.OffsetY;//最小Y+module口Y坐标
                         }
                         OneGroupInCabinet constructTemp = new OneGroupInCabinet();
                         constructTemp.OffSetX = oneGroupX;
