@@ -73,21 +73,6 @@ namespace ScanBoardAccessor
             return Math.Max(maxDataGroupInCabinet, realDataGroupCount);
         }
 
-        private int GetRunLineSize(int maxScanMode, int maxSumOfScanPointInGroup, int logicalTotalDataGroupCount, bool isLargePayLoad)
-        {
-            int ByteLengthOfPerPoint = 2;
-
-            if (isLargePayLoad)
-            {
-                ByteLengthOfPerPoint = 4;//每个点4个字节
-            }
-
-            // Example: scan mode 16, 256 points in the longest group, 8 logical groups, 4 bytes
-            // each gives 16 * 256 * 8 * 4 = 131072 bytes, the same length GetPointTableFromSZ
-            // returns for the same table.
-            return maxScanMode * maxSumOfScanPointInGroup * logicalTotalDataGroupCount * ByteLengthOfPerPoint;
-        }
-
         private int GetMaxSumOfScanPointInGroup(List<ModuleInfo> sortedModuleList, int physicalDataGroupCount, out Dictionary<int, int> eachGroupTotalPointInTable, out List<int[]> eachSubGroupContainPointArrayList)
         {
             int maxSumOfScanPointInGroup = 0;
