@@ -1081,7 +1081,7 @@ namespace ScanBoardAccessor
         public byte[] RGBdata = new byte[4];
 
         /// <summary>
-        /// 发送nc䄦u参数
+        /// 发送ncp参数
         /// </summary>
         private void SetNcpSpace(bool isPublicD = true, List<AbstractEquipment> listEquip = null, bool isBroad = false)
         {
