@@ -375,7 +375,7 @@ namespace ScanBoardAccessor
 
             #endregion
             // The enable byte is written again here with no delay, after SendThermal may have
-            // written its own value to 0x020001F9, so this thermalEnable is the last one the batch
+            // written its own value to 0x020001F9, so this enable byte is the last one the batch
             // holds.
             SendPackage(GetPackage(new byte[1] { thermalEnable }, 0x020001F9, 0), isPublicD, listEquip, isBroad);
             #region 发送亮度，行时间补偿，色彩校正帧，动态校正，GAMMA
